@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ProjectileBehavior : MonoBehaviour
+{
+	public enum DamageType
+	{
+		Melee
+	};
+}
