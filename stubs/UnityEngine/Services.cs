@@ -45,7 +45,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get { return 1f / 60; } }
-		public static float time { get; internal set; }
+		internal static float time;
 	}
 
 	public static class Screen
