@@ -348,15 +348,15 @@ public class PlayerControl : MonoBehaviour
 			if (currentAmmo > 0)
 			{
 				// Sprint then Fire switches the penetrating shot on, and the timer switches it off
-				// one second later.
+				// one second after the last such shot.
 				if (lastValidInput == PlayerInput.Sprint)
 				{
 					if (isPenetratingShot == false)
 					{
-						CancelInvoke("toggleisPenetratingShot");
 						toggleisPenetratingShot();
 					}
 					
+					CancelInvoke("toggleisPenetratingShot");
 					Invoke("toggleisPenetratingShot", 1f);
 					
 					setLastLogMessage("You fire a Penetrating Shot!");
@@ -997,8 +997,11 @@ public class PlayerControl : MonoBehaviour
 			GUI.Label(new Rect (Screen.width/2 - 256, Screen.height/2 - 64, 128, 64), "YOU DIED", scoreStyle);
 			
 			// Alpha grows by elapsed time divided by deathFadeTime, reaching fully black in about
-			// four seconds.
-			alphaFadeValue += Mathf.Clamp01(Time.deltaTime / deathFadeTime);
+			// four seconds. OnGUI runs for several events a frame, so only the repaint counts.
+			if (Event.current.type == EventType.Repaint)
+			{
+				alphaFadeValue += Mathf.Clamp01(Time.deltaTime / deathFadeTime);
+			}
 			GUI.color = new Color(0f, 0f, 0f, alphaFadeValue);
 			GUI.DrawTexture (new Rect(0, 0, Screen.width, Screen.height), blackDotTexture);
 			

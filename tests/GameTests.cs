@@ -265,13 +265,16 @@ public class GameTests
 		press("Fire");
 		Assert.True(player.isPenetratingShot);
 		Assert.Equal(1, player.currentActionPoints);
+		// A second penetrating shot within the second restarts the one timer.
+		press("Sprint");
+		press("Fire");
 		runSeconds(1);
 		Assert.False(player.isPenetratingShot);
 
 		player.currentHealth = 1;
 		press("Sprint");
 		Assert.EndsWith("\"Can't sprint any more!\"", player.lastLogMessage);
-		Assert.Equal("level 1, turn 2, health 1, ammo 5, bullhorns 2, points 1, tile 0 1 South", status(player));
+		Assert.Equal("level 1, turn 4, health 1, ammo 4, bullhorns 2, points 1, tile 0 1 South", status(player));
 	}
 
 	[Fact]

@@ -143,6 +143,20 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>
+	/// The event that the OnGUI pass handles. The stand-in makes one pass a frame, a repaint.
+	/// </summary>
+	public class Event
+	{
+		public static Event current = new Event();
+		public EventType type = EventType.Repaint;
+	}
+
+	public enum EventType
+	{
+		Repaint
+	}
+
 	public class GUIStyle
 	{
 		public Font font;
