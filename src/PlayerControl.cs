@@ -554,7 +554,7 @@ public class PlayerControl : MonoBehaviour
 		// Spawns near the player's tile, with a small random spread on x and z. The y value is
 		// always slightly below zero.
 		revolverShot = (GameObject) Instantiate(bulletCubeOrange,
-		                                        new Vector3(xIndex * 0.32f + getRandomFireCone(true), -1 * getRandomFireCone(false), yIndex * 0.32f + getRandomFireCone(true)), 
+		                                        new Vector3(xIndex * DungeonGenerator.tileSize + getRandomFireCone(true), -1 * getRandomFireCone(false), yIndex * DungeonGenerator.tileSize + getRandomFireCone(true)), 
 		                                        Quaternion.identity);
 		revolverShot.rigidbody.AddForce(mainCamera.transform.forward * Random.Range(400, 500));
 		// Projectiles are removed after one second, whether they hit or not.
@@ -577,7 +577,7 @@ public class PlayerControl : MonoBehaviour
 	{
 		GameObject shotgunShot;
 		shotgunShot = (GameObject) Instantiate(bulletCubeOrange,
-		                                       new Vector3(xIndex * 0.32f + getRandomFireCone(true), -1 * getRandomFireCone(false), yIndex * 0.32f + getRandomFireCone(true)), 
+		                                       new Vector3(xIndex * DungeonGenerator.tileSize + getRandomFireCone(true), -1 * getRandomFireCone(false), yIndex * DungeonGenerator.tileSize + getRandomFireCone(true)), 
 		                                       Quaternion.identity);
 		shotgunShot.rigidbody.AddForce(mainCamera.transform.forward * Random.Range(500, 600));
 		Destroy(shotgunShot, 1f);
